@@ -9,11 +9,15 @@ public class FacebookLoginScript : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
+		Facebook.Init(OnInitComplete);
 	}
 
-	/// <summary>
-	/// Empty body, so activating this button has no effect.
-	/// </summary>
+	void OnInitComplete() {
+		m_Init = true;
+	}
+
 	void OnActivate() {
+		if(m_Init)
+			Facebook.Login();
 	}
 }

@@ -12,5 +12,6 @@ public class HeyZapCheckinScript : MonoBehaviour
 
 	void OnActivate()
 	{
+		HeyZap.CheckIn();
 	}
 }

@@ -6,10 +6,8 @@ public class HeyZapLeaderboardScript : MonoBehaviour {
 	{
 	}
 
-	/// <summary>
-	/// Empty body, so activating this leaderboard button has no effect.
-	/// </summary>
 	void OnActivate()
 	{
+		HeyZap.ShowLeaderboard();
 	}
 }

@@ -15,5 +15,6 @@ public class MoreGamesChartBoostButtonScript : MonoBehaviour
 		// Cancels only pending Invoke calls on this behaviour matching this string; renaming the
 		// method breaks it.
 		base.CancelInvoke("ShowMoreApps");
+		ChartBoost.ShowMoreApps();
 	}
 }

@@ -504,6 +504,12 @@ public class PlayerScript : MonoBehaviour
     }
     
     
+    void OnSuicide()
+    {
+        OnDied(gameObject);
+    }
+    
+    
     void OnLevelSectionBoost()
     {
     }
@@ -768,6 +774,7 @@ public class PlayerScript : MonoBehaviour
         if(m_AnimPrefix == "Board" && m_CurrentBoardAnim != m_CurrentAnim) {
             m_BoardAnimSprite.renderer.enabled = true;
             m_BoardAnimSprite.Play(m_CurrentAnim);
+            m_CurrentBoardAnim = m_CurrentAnim;
         }
     }
 
@@ -845,7 +852,7 @@ public class PlayerScript : MonoBehaviour
             else if(m_CurrentAnim != m_AnimPrefix + "Flip") {
                 m_CurrentAnim = m_AnimPrefix + "Flip";
                 m_AnimSprite.Play(m_CurrentAnim);
-                m_AnimSprite.animationCompleteDelegate = null;
+                m_AnimSprite.animationCompleteDelegate = FlipAnimCompleteDelegate;
             }
         }
         else if(m_FlipTimer <= 0f && m_CurrentAnim != m_AnimPrefix + "Jump") {
@@ -854,6 +861,7 @@ public class PlayerScript : MonoBehaviour
         
         if(m_BoardAnimSprite.renderer.enabled && m_CurrentBoardAnim != m_CurrentAnim) {
             m_BoardAnimSprite.Play(m_CurrentAnim);
+            m_CurrentBoardAnim = m_CurrentAnim;
         }
     }
     
@@ -1133,7 +1141,7 @@ public class PlayerScript : MonoBehaviour
                 distanceToIncrement *= m_Boost;
             }
 
-            m_SlideDistanceTravelled += moveDistance;
+            m_SlideDistanceTravelled += distanceToIncrement;
         }
         
         
