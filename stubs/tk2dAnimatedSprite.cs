@@ -7,7 +7,6 @@ public class tk2dAnimatedSprite : MonoBehaviour
 {
 	public delegate void AnimationCompleteDelegate(tk2dAnimatedSprite sprite, int clipId);
 
-	[System.Serializable]
 	public class Clip
 	{
 		public string m_Name;

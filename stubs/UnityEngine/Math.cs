@@ -112,7 +112,7 @@ namespace UnityEngine
 		static System.Random s_Random = new System.Random();
 
 		/// <summary>An int from min up to, but not including, max.</summary>
-		public static int Range(int min, int max) { return max <= min ? min : s_Random.Next(min, max); }
+		public static int Range(int min, int max) { return s_Random.Next(min, max); }
 	}
 
 	public struct Color

@@ -163,7 +163,7 @@ namespace UnityEngine
 	{
 		// Bodies stay this far inside what they rest on, so they keep touching it.
 		const float k_Slop = .005f;
-		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
+		static readonly Vector3 s_Gravity = new Vector3(0f, -9.81f, 0f);
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask)
 		{
@@ -231,7 +231,7 @@ namespace UnityEngine
 			body.velocity += body.m_VelocityChange;
 			body.m_VelocityChange = Vector3.zero;
 			if(body.useGravity)
-				body.velocity += gravity * deltaTime;
+				body.velocity += s_Gravity * deltaTime;
 			body.position += body.velocity * deltaTime;
 			if(box == null) {
 				body.m_Contacts.Clear();
