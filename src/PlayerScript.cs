@@ -335,7 +335,7 @@ public class PlayerScript : MonoBehaviour
 
         // SlideOn layer mask ref
         m_SlideLayerMask = (LayerMask)LayerMask.NameToLayer("SlideOn");
-        m_FlipAnimIndex = Random.Range(1, 2);
+        m_FlipAnimIndex = Random.Range(1, 3);
 
         // Set saving death timer initially
         m_SavingDeathTimer = 10f;
@@ -939,6 +939,7 @@ public class PlayerScript : MonoBehaviour
             // Spline distance scores at 5 points per unit, times the slide count with a floor of
             // 1; with count 3 and 0.5 units moved this adds 7.5.
             MessageManagerScript.IncStatEvent("Score", moveDistance * 5f * Mathf.Max(1f, m_SlideTransitionCount));
+            m_PrevPosition = m_Transform.position;
         }
     }
     

@@ -127,15 +127,19 @@ public class PlayerScriptTests
 		Assert.True(player.rigidbody.velocity.x < -1f);
 	}
 
-	[Fact]
-	public void ARailCarriesThePlayerToItsEndWithSlidesCappedAtTheMaximum()
+	[Theory]
+	[InlineData(1)]
+	[InlineData(3)]
+	public void ARailCarriesThePlayerToItsEndWithSlidesCappedAtTheMaximum(int framesPerFixedStep)
 	{
 		Hud hud = DemoScene.New();
 		PlayerScript player = Play.OnFloor(10f);
+		EngineLoop.FramesPerFixedStep = framesPerFixedStep;
 		DemoScene.AddRail(new Vector3(11f, -1f, 0f), new Vector3(411f, -1f, 0f));
 		float maxSlideCount = 0f;
 		Assert.True(Play.Until(() => player.rigidbody.isKinematic, 3f));
 		float score = hud.Stat("Score");
+		float distance = hud.Stat("Distance");
 		Assert.True(Play.Until(() => {
 			maxSlideCount = Mathf.Max(maxSlideCount, hud.Stat("SlideCount"));
 			Assert.True(player.transform.position.y > -1f);
@@ -146,6 +150,8 @@ public class PlayerScriptTests
 		Assert.Equal(22.5f, player.rigidbody.velocity.x, 1);
 		Assert.Equal(10f, maxSlideCount);
 		Assert.True(hud.Stat("Score") - score > 5f * 400f);
+		// Each frame counts only its own travel, however many frames a fixed step has
+		Assert.InRange(hud.Stat("Distance") - distance, 385f, 400f);
 	}
 
 	[Fact]

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's own loop (UnityEngine is not rebuilt here), kept small: the scene's
 // objects, Start once, then per frame FixedUpdate, a physics step, Update, the due Invoke calls,
-// and Destroy with OnDestroy at the end of the frame. One frame is one fixed step.
+// and Destroy with OnDestroy at the end of the frame. One frame is one fixed step, or a share of one
+// where the host renders FramesPerFixedStep frames a step.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -21,6 +22,10 @@ namespace UnityEngine
 		static List<InvokeCall> s_Invokes = new List<InvokeCall>();
 		static List<Object> s_ToDestroy = new List<Object>();
 		static Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
+		static int s_Frame = 0;
+
+		/// <summary>Frames run for each fixed step; FixedUpdate and physics run on the first of them.</summary>
+		public static int FramesPerFixedStep = 1;
 
 		/// <summary>Starts a new empty scene: no objects, assets, saved values or time.</summary>
 		public static void Reset()
@@ -33,16 +38,22 @@ namespace UnityEngine
 			Time.time = 0f;
 			Time.timeScale = 1f;
 			Application.loadedLevelName = string.Empty;
+			FramesPerFixedStep = 1;
+			s_Frame = 0;
 		}
 
 		/// <summary>Runs one frame.</summary>
 		public static void Step()
 		{
 			StartNew();
-			Time.deltaTime = Time.fixedDeltaTime * Time.timeScale;
-			Time.time += Time.deltaTime;
-			CallAll("FixedUpdate");
-			Physics.Simulate(Time.deltaTime);
+			float fixedStep = Time.fixedDeltaTime * Time.timeScale;
+			Time.time += fixedStep / FramesPerFixedStep;
+			if(s_Frame++ % FramesPerFixedStep == 0) {
+				Time.deltaTime = fixedStep;
+				CallAll("FixedUpdate");
+				Physics.Simulate(fixedStep);
+			}
+			Time.deltaTime = fixedStep / FramesPerFixedStep;
 			CallAll("Update");
 			foreach(InvokeCall call in s_Invokes.ToArray()) {
 				if(s_Invokes.Contains(call) == false || call.m_Time > Time.time + 1e-4f)
