@@ -281,7 +281,6 @@ public class PlayerScript : MonoBehaviour
         }
 
         if(m_SlideSplineEffectPrefab) {
-            Vector3 spawnPos = transform.position;
             m_SlideSplineEffectRef = (Transform)Instantiate(m_SlideSplineEffectPrefab, transform.position, Quaternion.identity);
             m_SlideSplineEffectRef.parent = transform;
         }
@@ -959,12 +958,10 @@ public class PlayerScript : MonoBehaviour
             }
         }
         
-        Vector3 downCenter = m_Transform.position + (transform.up * m_BoundsYExtent);
         float yExtent = m_BoundsYSize;
         if(m_OnSlideSurface && m_OnSurfaceTimer > 0f) {
             yExtent *= 2f;
         }
-        bool hitSurface = false;
         
         Transform minHitTransform = null;
         Vector3 minHitNormal = Vector3.zero;
@@ -1098,7 +1095,6 @@ public class PlayerScript : MonoBehaviour
                     
                     
                     // Move directly along slide if sliding - to smooth out movement at low velocities
-                    Vector3 workingHitPoint = minHitPoint + (transform.up * m_BoundsYExtent);
                     // While sliding, the body is placed on the hit point at a fraction of its
                     // half-height and velocity is set along the surface tangent, which keeps it on
                     // the slide at low speed.
