@@ -14,7 +14,7 @@ public class MoreGamesChartBoostButtonScript : MonoBehaviour
 	{
 		// Cancels only pending Invoke calls on this behaviour matching this string; renaming the
 		// method breaks it.
-		base.CancelInvoke("ShowMoreApps");
+		CancelInvoke("ShowMoreApps");
 		ChartBoost.ShowMoreApps();
 	}
 }
